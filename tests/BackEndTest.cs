@@ -57,8 +57,13 @@ namespace MInfraIS2Mgmt.Tests
             return aOutput.ToString();
         }
 
+        /// <summary>
+        /// Mono's net.tcp listener can miss a connection that comes in just as it goes back to
+        /// accepting, and that client then waits for ever; the pause lets it get there first.
+        /// </summary>
         private T Connect<T>(Recorder aRecorder, string aService)
         {
+            Thread.Sleep(200);
             T aClient = new DuplexChannelFactory<T>(new InstanceContext(aRecorder), new NetTcpBinding(SecurityMode.None), new EndpointAddress(BaseAddress + aService)).CreateChannel();
             _Clients.Add((ICommunicationObject)aClient);
             return aClient;
