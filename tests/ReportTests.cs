@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
+using System.Threading;
 using Fendavel.MInfraIS2;
 using Fendavel.MInfraIS2.Info;
 using Xunit;
@@ -85,14 +87,28 @@ namespace MInfraIS2Mgmt.Tests
         }
 
         [Fact]
+        public void ConcurrentReportsForOneKeyAnnounceItAddedOnceAndCountEach()
+        {
+            Recorder aManager = new Recorder();
+            Manager(aManager);
+            Guid aGuid = Guid.NewGuid();
+            Barrier aStart = new Barrier(8);
+            List<Thread> aAgents = Enumerable.Range(0, 8).Select(i => new Thread(() => { aStart.SignalAndWait(); Managers.ManagMIOBSignalsImplSigleton.InfoCMIOB_RASEntryChange(new CMIOB_RASEntry { Guid = aGuid, EntryName = "VPN" + i }); })).ToList();
+
+            aAgents.ForEach(aAgent => aAgent.Start());
+            aAgents.ForEach(aAgent => aAgent.Join());
+
+            var aNotices = aManager.WaitFor("InfoCMIOB_RASEntry", 8);
+            Assert.Equal((8, 1), (aNotices.Count, aNotices.Count(aCall => (SignalTyp)aCall.Arg == SignalTyp.lAdded)));
+            Assert.Equal(8, Managers.MioDatabase4Signal.FindCMIOB_RASEntry(aGuid).ContOfSignals);
+        }
+
+        [Fact]
         public void AReportTheImplCannotHandleComesBackAsAFaultAndServingGoesOn()
         {
-            Guid aGuid = Guid.NewGuid();
-
-            string sOutput = Output(() => Assert.ThrowsAny<FaultException>(() => Agent(new Recorder()).InfoCMIOB_RASEntryChange(new CMIOB_RASEntry { Guid = aGuid })));
+            string sOutput = Output(() => Assert.ThrowsAny<FaultException>(() => Agent(new Recorder()).InfoCMIOB_RASEntryChange(null)));
 
             Assert.Contains("TRACE: Exception in IManagMIOBSignals.InfoCMIOB_RASEntryChange", sOutput);
-            Assert.Null(Managers.MioDatabase4Signal.FindCMIOB_RASEntry(aGuid));
             Assert.Equal(ManagerState.lInited, Agent(new Recorder()).GetState());
         }
 

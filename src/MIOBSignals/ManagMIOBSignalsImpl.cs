@@ -31,6 +31,13 @@ namespace MInfraIS2Mgmt.MIOBSignals
         /// </summary>
         private volatile int _dbgVarMIOBSignals;
 
+        /// <summary>
+        /// Held by every Info method from the lookup to the notice, so that two reports for the
+        /// same key can't both announce it added, merge into the stored object at once or lose a
+        /// ContOfSignals increment.
+        /// </summary>
+        private readonly object _lockMIOBSignals = new object();
+
 
 #region    === CONSTRUCTOR ====================
 
@@ -60,6 +67,7 @@ namespace MInfraIS2Mgmt.MIOBSignals
                 // increment between them, in which case the snapshot already includes that call.
                 _dbgVarMIOBSignals ++;
                 int dbgTraceNumber = _dbgVarMIOBSignals;
+                lock (_lockMIOBSignals)
                 try
                 {
                     // Defaults to changed and switches to added only when the lookup finds
@@ -135,6 +143,7 @@ namespace MInfraIS2Mgmt.MIOBSignals
 
                 _dbgVarMIOBSignals ++;
                 int dbgTraceNumber = _dbgVarMIOBSignals;
+                lock (_lockMIOBSignals)
                 try
                 {
                     SignalTyp eSignalTyp = SignalTyp.lChanged;
@@ -183,6 +192,7 @@ namespace MInfraIS2Mgmt.MIOBSignals
 
                 _dbgVarMIOBSignals ++;
                 int dbgTraceNumber = _dbgVarMIOBSignals;
+                lock (_lockMIOBSignals)
                 try
                 {
                     SignalTyp eSignalTyp = SignalTyp.lChanged;
@@ -233,6 +243,7 @@ namespace MInfraIS2Mgmt.MIOBSignals
 
                 _dbgVarMIOBSignals ++;
                 int dbgTraceNumber = _dbgVarMIOBSignals;
+                lock (_lockMIOBSignals)
                 try
                 {
                     SignalTyp eSignalTyp = SignalTyp.lChanged;
@@ -281,6 +292,7 @@ namespace MInfraIS2Mgmt.MIOBSignals
 
                 _dbgVarMIOBSignals ++;
                 int dbgTraceNumber = _dbgVarMIOBSignals;
+                lock (_lockMIOBSignals)
                 try
                 {
                     SignalTyp eSignalTyp = SignalTyp.lChanged;
@@ -322,15 +334,14 @@ namespace MInfraIS2Mgmt.MIOBSignals
 #region === InfoCMIOB_RASEntryChange ===============
         
             /// <summary>
-            /// Keyed by Guid, while the not-found trace logs EntryName. While EXTENDED_DEBUGOUT is
-            /// defined, a null EntryName therefore throws inside the added branch before the entry
-            /// is created.
+            /// Keyed by Guid, while the not-found trace logs EntryName, which may be null.
             /// </summary>
             public void InfoCMIOB_RASEntryChange(CMIOB_RASEntry RASEntry)
             {
         
                 _dbgVarMIOBSignals ++;
                 int dbgTraceNumber = _dbgVarMIOBSignals;
+                lock (_lockMIOBSignals)
                 try
                 {
                     SignalTyp eSignalTyp = SignalTyp.lChanged;
@@ -339,7 +350,7 @@ namespace MInfraIS2Mgmt.MIOBSignals
                     if (entry == null)
                     {
                         eSignalTyp = SignalTyp.lAdded;
-                        Trace("MManagMIOBSignalsImpl.InfoCMIOB_RASEntryChange CMIOB_RASEntry not found: " + RASEntry.EntryName.ToString());
+                        Trace("MManagMIOBSignalsImpl.InfoCMIOB_RASEntryChange CMIOB_RASEntry not found: " + RASEntry.EntryName);
                         entry = Managers.MioDatabase4Signal.GetOrCreateCMIOB_RASEntry(RASEntry.Guid);
                     }
         
@@ -379,6 +390,7 @@ namespace MInfraIS2Mgmt.MIOBSignals
         
                 _dbgVarMIOBSignals ++;
                 int dbgTraceNumber = _dbgVarMIOBSignals;
+                lock (_lockMIOBSignals)
                 try
                 {
                     SignalTyp eSignalTyp = SignalTyp.lChanged;
@@ -431,6 +443,7 @@ namespace MInfraIS2Mgmt.MIOBSignals
         
                 _dbgVarMIOBSignals ++;
                 int dbgTraceNumber = _dbgVarMIOBSignals;
+                lock (_lockMIOBSignals)
                 try
                 {
                     SignalTyp eSignalTyp = SignalTyp.lChanged;
@@ -480,6 +493,7 @@ namespace MInfraIS2Mgmt.MIOBSignals
             
                 _dbgVarMIOBSignals ++;
                 int dbgTraceNumber = _dbgVarMIOBSignals;
+                lock (_lockMIOBSignals)
                 try
                 {
                     SignalTyp eSignalTyp = SignalTyp.lChanged;
@@ -528,6 +542,7 @@ namespace MInfraIS2Mgmt.MIOBSignals
         
                 _dbgVarMIOBSignals ++;
                 int dbgTraceNumber = _dbgVarMIOBSignals;
+                lock (_lockMIOBSignals)
                 try
                 {
                     SignalTyp eSignalTyp = SignalTyp.lChanged;
