@@ -1,6 +1,6 @@
 /*
  * Exposes the signal service to WCF clients and forwards every change report unchanged to the
- * shared implementation in Managers.ManagMIOBSignalsImplSigleton. Because each request gets a
+ * shared implementation in Managers.ManagMIOBSignalsImplSingleton. Because each request gets a
  * fresh instance, the constructor runs once per call. It picks up the shared implementation and
  * pushes its current state to subscribers through the callback handler before the operation runs.
  * Each operation wraps its forwarded call so that any exception is traced and then rethrown to the
@@ -46,7 +46,7 @@ namespace MInfraIS2Mgmt
         public ManagMIOBSignalsIF()
         {
             _Callback = new ManagMIOBSignalsCallbackHandler();
-            _ManagMIOBSignals = Managers.ManagMIOBSignalsImplSigleton;
+            _ManagMIOBSignals = Managers.ManagMIOBSignalsImplSingleton;
             
             // With no singleton there is no state to report, so subscribers get no IsInited
             // message for this request.

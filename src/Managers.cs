@@ -10,7 +10,7 @@ namespace MInfraIS2Mgmt
         /// <summary>
         /// The one ManagMIOBSignalsImpl that every ManagMIOBSignalsIF forwards to.
         /// </summary>
-        public static IManagMIOBSignals ManagMIOBSignalsImplSigleton;
+        public static IManagMIOBSignals ManagMIOBSignalsImplSingleton;
 
         public static MioDatabase4Signal MioDatabase4Signal;
 

@@ -36,7 +36,7 @@ namespace MInfraIS2Mgmt
         {
             Managers.MioDatabase4Signal = new MioDatabase4Signal();
             Managers.SrvManagSignalsCB = new ManagSignalsCallbackHandler();
-            Managers.ManagMIOBSignalsImplSigleton = new ManagMIOBSignalsImpl();
+            Managers.ManagMIOBSignalsImplSingleton = new ManagMIOBSignalsImpl();
 
             NetTcpBinding aBinding = new NetTcpBinding(SecurityMode.None);
             ServiceHost aHost = new ServiceHost(typeof(ManagMIOBSignalsIF), new Uri(aBaseAddress));

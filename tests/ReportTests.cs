@@ -49,7 +49,7 @@ namespace MInfraIS2Mgmt.Tests
         public void TheKeysMakeTwoReportsOneObjectOrTwo()
         {
             MioDatabase4Signal aInventory = Managers.MioDatabase4Signal;
-            IManagMIOBSignals aImpl = Managers.ManagMIOBSignalsImplSigleton;
+            IManagMIOBSignals aImpl = Managers.ManagMIOBSignalsImplSingleton;
             string sKey = Guid.NewGuid().ToString();
             Guid aRASEntry = Guid.NewGuid();
 
@@ -75,7 +75,7 @@ namespace MInfraIS2Mgmt.Tests
         [Fact]
         public void OnlyADifferenceCountsAndTheBackEndsOwnMembersAreNotMerged()
         {
-            IManagMIOBSignals aImpl = Managers.ManagMIOBSignalsImplSigleton;
+            IManagMIOBSignals aImpl = Managers.ManagMIOBSignalsImplSingleton;
             string sUser = Guid.NewGuid().ToString();
 
             aImpl.InfoCMIOB_MedienCenterChange(new CMIOB_MedienCenter { userName = sUser });
@@ -93,7 +93,7 @@ namespace MInfraIS2Mgmt.Tests
             Manager(aManager);
             Guid aGuid = Guid.NewGuid();
             Barrier aStart = new Barrier(8);
-            List<Thread> aAgents = Enumerable.Range(0, 8).Select(i => new Thread(() => { aStart.SignalAndWait(); Managers.ManagMIOBSignalsImplSigleton.InfoCMIOB_RASEntryChange(new CMIOB_RASEntry { Guid = aGuid, EntryName = "VPN" + i }); })).ToList();
+            List<Thread> aAgents = Enumerable.Range(0, 8).Select(i => new Thread(() => { aStart.SignalAndWait(); Managers.ManagMIOBSignalsImplSingleton.InfoCMIOB_RASEntryChange(new CMIOB_RASEntry { Guid = aGuid, EntryName = "VPN" + i }); })).ToList();
 
             aAgents.ForEach(aAgent => aAgent.Start());
             aAgents.ForEach(aAgent => aAgent.Join());
@@ -119,10 +119,10 @@ namespace MInfraIS2Mgmt.Tests
             IManagSignals aGone = Manager(aFirst);
             Manager(aSecond);
 
-            Managers.ManagMIOBSignalsImplSigleton.InfoCMIOB_UPnPDeviceChange(new CMIOB_UPnPDevice { UDN = Guid.NewGuid().ToString() });
+            Managers.ManagMIOBSignalsImplSingleton.InfoCMIOB_UPnPDeviceChange(new CMIOB_UPnPDevice { UDN = Guid.NewGuid().ToString() });
             Assert.Single(aFirst.WaitFor("InfoCMIOB_UPnPDevice", 1));
             Gone(aGone);
-            string sOutput = Output(() => Managers.ManagMIOBSignalsImplSigleton.InfoCMIOB_UPnPDeviceChange(new CMIOB_UPnPDevice { UDN = Guid.NewGuid().ToString() }));
+            string sOutput = Output(() => Managers.ManagMIOBSignalsImplSingleton.InfoCMIOB_UPnPDeviceChange(new CMIOB_UPnPDevice { UDN = Guid.NewGuid().ToString() }));
 
             Assert.Equal(2, aSecond.WaitFor("InfoCMIOB_UPnPDevice", 2).Count);
             Assert.Contains("MInfraIS2Mgmt.ManagSignals.IManagSignalsCallback.InfoCMIOB_UPnPDevice ", sOutput);

@@ -45,7 +45,7 @@ namespace MInfraIS2Mgmt.Tests
             Recorder aManager = new Recorder();
             Manager(aManager);
 
-            Assert.Equal(ManagerState.lInited, Managers.ManagMIOBSignalsImplSigleton.GetAlive(true, ServiceState.lStopped));
+            Assert.Equal(ManagerState.lInited, Managers.ManagMIOBSignalsImplSingleton.GetAlive(true, ServiceState.lStopped));
 
             Assert.Equal(ServiceState.lStopped, Assert.Single(aManager.WaitFor("RequestAlive", 1)).Arg);
         }
