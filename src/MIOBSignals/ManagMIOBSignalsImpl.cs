@@ -196,23 +196,23 @@ namespace MInfraIS2Mgmt.MIOBSignals
                 try
                 {
                     SignalTyp eSignalTyp = SignalTyp.lChanged;
-                    CMIOB_ComputerExtended ip = Managers.MioDatabase4Signal.FindCMIOB_ComputerExtended(ComputerExtended.Guid);
+                    CMIOB_ComputerExtended computer = Managers.MioDatabase4Signal.FindCMIOB_ComputerExtended(ComputerExtended.Guid);
         
-                    if (ip == null)
+                    if (computer == null)
                     {
                         eSignalTyp = SignalTyp.lAdded;
                         Trace("MManagMIOBSignalsImpl.InfoCMIOB_ComputerExtendedChange CMIOB_ComputerExtended not found Guid:" + ComputerExtended.Guid.ToString());
-                        ip = Managers.MioDatabase4Signal.GetOrCreateCMIOB_ComputerExtended(ComputerExtended.Guid);
+                        computer = Managers.MioDatabase4Signal.GetOrCreateCMIOB_ComputerExtended(ComputerExtended.Guid);
                     }
         
                     ComputerExtended.isSignaled = true;
-                    int diff = ip.Merge(ComputerExtended);
+                    int diff = computer.Merge(ComputerExtended);
         
                     if (diff != 0)
                     {
-                        ip.ContOfSignals ++;
+                        computer.ContOfSignals ++;
         
-                        Managers.SrvManagSignalsCB.InfoCMIOB_ComputerExtended(eSignalTyp, ip);
+                        Managers.SrvManagSignalsCB.InfoCMIOB_ComputerExtended(eSignalTyp, computer);
                     }
                 }
                 catch (Exception aExc)
