@@ -49,11 +49,11 @@ namespace MInfraIS2Mgmt
                 // line is written.
                 this.Callbacks?.ForEach( delegate(IManagMIOBSignalsCallback aCB) { try{ aCB.IsInited(State);    }
                                                                                    catch(CommunicationException excCE) 
-                                                                                    { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagMIOBSignals.IManagMIOBSignalsCallback.IsInited CommunicationException:" + excCE.Message.ToString()); }
+                                                                                    { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagMIOBSignals.IManagMIOBSignalsCallback.IsInited CommunicationException:" + excCE.Message); }
                                                                                    catch(ObjectDisposedException excOD) 
-                                                                                    { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagMIOBSignals.IManagMIOBSignalsCallback.IsInited ObjectDisposedException:" + excOD.Message.ToString()); }
+                                                                                    { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagMIOBSignals.IManagMIOBSignalsCallback.IsInited ObjectDisposedException:" + excOD.Message); }
                                                                                    catch(TimeoutException excTO)
-                                                                                    { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagMIOBSignals.IManagMIOBSignalsCallback.IsInited TimeoutException:" + excTO.Message.ToString()); }
+                                                                                    { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagMIOBSignals.IManagMIOBSignalsCallback.IsInited TimeoutException:" + excTO.Message); }
 
                                                                                  }
                                       );
@@ -69,11 +69,11 @@ namespace MInfraIS2Mgmt
                                                                                         aCB.IsAlive();    
                                                                                        Trace("MInfraIS2Mgmt.ManagMIOBSignals.IManagMIOBSignalsCallback.IsAlive aCB.IsAlive() - END"); }
                                                                                    catch(CommunicationException excCE) 
-                                                                                    { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagMIOBSignals.IManagMIOBSignalsCallback.IsInited CommunicationException:" + excCE.Message.ToString()); }
+                                                                                    { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagMIOBSignals.IManagMIOBSignalsCallback.IsInited CommunicationException:" + excCE.Message); }
                                                                                    catch(ObjectDisposedException excOD) 
-                                                                                    { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagMIOBSignals.IManagMIOBSignalsCallback.IsInited ObjectDisposedException:" + excOD.Message.ToString()); }
+                                                                                    { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagMIOBSignals.IManagMIOBSignalsCallback.IsInited ObjectDisposedException:" + excOD.Message); }
                                                                                    catch(TimeoutException excTO)
-                                                                                    { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagMIOBSignals.IManagMIOBSignalsCallback.IsInited TimeoutException:" + excTO.Message.ToString()); }
+                                                                                    { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagMIOBSignals.IManagMIOBSignalsCallback.IsInited TimeoutException:" + excTO.Message); }
 
                                                                                  }
                                       );

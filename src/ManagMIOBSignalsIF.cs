@@ -260,7 +260,7 @@ namespace MInfraIS2Mgmt
             [Conditional("EXTENDED_DEBUGOUT")]
             void Trace(Exception aExc, string Method)
             {
-                Trace("Exception in " + Method.ToString() + ":" + System.Environment.NewLine + aExc.ToString());
+                Trace("Exception in " + Method + ":" + Environment.NewLine + aExc.ToString());
             }
 
             /// <summary>

@@ -38,11 +38,11 @@ namespace MInfraIS2Mgmt
             {
                 this.Callbacks?.ForEach( delegate(IManagSignalsCallback aCB) { try{ aCall(aCB); }
                                                                                catch(CommunicationException excCE)
-                                                                                { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagSignals.IManagSignalsCallback." + aMethod + " CommunicationException:" + excCE.Message.ToString()); }
+                                                                                { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagSignals.IManagSignalsCallback." + aMethod + " CommunicationException:" + excCE.Message); }
                                                                                catch(ObjectDisposedException excOD)
-                                                                                { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagSignals.IManagSignalsCallback." + aMethod + " ObjectDisposedException:" + excOD.Message.ToString()); }
+                                                                                { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagSignals.IManagSignalsCallback." + aMethod + " ObjectDisposedException:" + excOD.Message); }
                                                                                catch(TimeoutException excTO)
-                                                                                { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagSignals.IManagSignalsCallback." + aMethod + " TimeoutException:" + excTO.Message.ToString()); }
+                                                                                { OutputHelper.WriteLine("MInfraIS2Mgmt.ManagSignals.IManagSignalsCallback." + aMethod + " TimeoutException:" + excTO.Message); }
                                                                              }
                                        );
             }

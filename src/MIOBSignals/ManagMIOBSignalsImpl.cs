@@ -13,7 +13,6 @@ using System.Diagnostics;
 using Fendavel.MInfraIS2;
 using Fendavel.MInfraIS2.Info;
 using Fendavel.MSystemHlp;
-using MInfraIS2Mgmt.MIOBSignals;
 
 namespace MInfraIS2Mgmt.MIOBSignals
 {
@@ -410,7 +409,7 @@ namespace MInfraIS2Mgmt.MIOBSignals
                     {
                         // Set with local time and only when Merge reported a difference, so it
                         // marks the last effective change rather than the last report received.
-                        entry.LastModifiedDateTime = System.DateTime.Now;
+                        entry.LastModifiedDateTime = DateTime.Now;
                         entry.ContOfSignals ++;
         
                         Managers.SrvManagSignalsCB.InfoCMIOB_MedienCenter(eSignalTyp, entry);
@@ -588,9 +587,7 @@ namespace MInfraIS2Mgmt.MIOBSignals
             {
                 // Delegates entirely to the signal database, since this class keeps no state of
                 // its own to report.
-                ManagerState eManagerState = Managers.MioDatabase4Signal.GetState();
-
-                return eManagerState;
+                return Managers.MioDatabase4Signal.GetState();
             }
 
         #endregion === IManagMIOBSignals ========================
@@ -623,7 +620,7 @@ namespace MInfraIS2Mgmt.MIOBSignals
             [Conditional("EXTENDED_DEBUGOUT")]
             private void Trace(Exception aExc, string aMethod)
             {
-                Trace("Exception in " + aMethod.ToString() + ":" + System.Environment.NewLine + aExc.ToString());
+                Trace("Exception in " + aMethod + ":" + Environment.NewLine + aExc.ToString());
             }
 
             [Conditional("EXTENDED_DEBUGOUT")]
