@@ -95,7 +95,7 @@ namespace MInfraIS2Mgmt
             #endregion === trace ================================================
 
 
-        #endregion === EDN PUBLIC ========================================
+        #endregion === END PUBLIC ========================================
 
 
     }
