@@ -27,7 +27,7 @@ namespace Fendavel.MInfraIS2.Info
             int iCopied = 0;
             foreach (FieldInfo aField in GetType().GetFields())
             {
-                if (!aField.IsDefined(typeof(DataMemberAttribute), false) || aField.Name == nameof(ContOfSignals) || aField.Name == "LastModifiedDateTime")
+                if (!aField.IsDefined(typeof(DataMemberAttribute), false) || aField.Name == nameof(ContOfSignals) || aField.Name == nameof(CMIOB_MedienCenter.LastModifiedDateTime))
                 {
                     continue;
                 }
